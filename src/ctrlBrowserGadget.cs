@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using PELDEBEX.Client.Framework.Dashboard.Types;
 using PELDEBEX.Library.FormLibrary;
-using PELDEBEX.Library.XML;
 using PELDEBEX.Client.Framework.Attributes;
 using System.Reflection;
 using log4net;
@@ -99,7 +98,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
         }
 
-        public virtual string Title
+        public override string Title
         {
             // In child types
             get { return "Web Browser"; }

@@ -62,6 +62,12 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             // While paused, neither the list nor the configuration is refreshed.
             if (m_blnPaused) return;
 
+            // The saved value is selected while paused, so that selection does not populate too.
+            m_blnPaused = true;
+            foreach (ShowRecent<S> item in m_cboShow.Properties.Items)
+                if (m_configObj != null && item.Value.Equals(m_configObj.Value)) m_cboShow.SelectedItem = item;
+            m_blnPaused = false;
+
             var itemList = await Populate();
             RefreshView(itemList);
 
@@ -107,7 +113,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                 var val = (ShowRecent<S>)m_cboShow.SelectedItem;
                 // GetItemList runs on a thread-pool thread, so overrides must not access any
                 // control.
-                return await Task.Run(() => GetItemList(val.Value));
+                return await System.Threading.Tasks.Task.Run(() => GetItemList(val.Value));
 
             }
             catch (Exception ex)

@@ -52,7 +52,7 @@ public partial class ctrlRecentCompaniesGadget : ctrlListGadget<CompanyItem, int
     protected override IList<CompanyItem> GetItemList(int number)
     {
         // The count comes from the base list gadget and is passed straight to the cache query.
-        return Shared.CompanyDB.GetLastModifiedCompanies(number);
+        return Access.Cache.Shared.CompanyDB.GetLastModifiedCompanies(number);
     }
 
     protected override void Dispose(bool disposing)

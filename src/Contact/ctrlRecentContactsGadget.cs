@@ -53,7 +53,7 @@ public partial class ctrlRecentContactsGadget : ctrlListGadget<ContactItem, int>
     protected override IList<ContactItem> GetItemList(int number)
     {
         // Takes at most number contacts, in whatever order GetLastModifiedContacts returns them.
-        return Shared.ContactDB.GetLastModifiedContacts(number);
+        return Access.Cache.Shared.ContactDB.GetLastModifiedContacts(number);
     }
 
     protected override void Dispose(bool disposing)

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using PELDEBEX.Client.Access.Proxy;
 using PELDEBEX.Client.Dashboard.Gadget;
 using PELDEBEX.Client.Framework.Attributes;
-using PELDEBEX.Client.Framework.Gadget;
 using PELDEBEX.Client.Framework.Recording.Viewer.EventArgs;
 using PELDEBEX.Client.Global;
 using PELDEBEX.Client.Language;

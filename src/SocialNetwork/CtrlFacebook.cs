@@ -4,7 +4,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.SocialNetwork;
 
 [Module("Dashboard.Modules.FacebookGadget", AllowMultipleInstances = true, IsGadgetControl = true, GadgetImage = "PELDEBEX.Client.Icon.Icons.facebook.ico",
 	GadgetTitle = "Module.Dashboard.Social.Facebook.Info.Caption", GadgetDescription = "Module.Dashboard.Social.Facebook.Info.Text")]
-public class CtrlFacebook : CtrlBrowserGadget
+public class CtrlFacebook : ctrlBrowserGadget
 {
 	public CtrlFacebook()
 	{

@@ -4,7 +4,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.SocialNetwork;
 
 [Module("Dashboard.Modules.LinkedInGadget", AllowMultipleInstances = true, IsGadgetControl = true, GadgetImage = "PELDEBEX.Client.Icon.Icons.linked_in.ico",
 	GadgetTitle = "Module.Dashboard.Social.LinkedIn.Info.Caption", GadgetDescription = "Module.Dashboard.Social.LinkedIn.Info.Text")]
-public class CtrlLinkedIn : CtrlBrowserGadget
+public class CtrlLinkedIn : ctrlBrowserGadget
 {
 	public CtrlLinkedIn()
 	{

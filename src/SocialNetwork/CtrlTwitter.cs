@@ -4,7 +4,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.SocialNetwork;
 
 [Module("Dashboard.Modules.TwitterGadget", AllowMultipleInstances = true, IsGadgetControl = true, GadgetImage = "PELDEBEX.Client.Icon.Icons.twitter.ico",
 	GadgetTitle = "Module.Dashboard.Social.Twitter.Info.Caption", GadgetDescription = "Module.Dashboard.Social.Twitter.Info.Text")]
-public class CtrlTwitter : CtrlBrowserGadget
+public class CtrlTwitter : ctrlBrowserGadget
 {
 	public CtrlTwitter()
 	{

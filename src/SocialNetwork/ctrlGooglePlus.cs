@@ -1,5 +1,4 @@
 using PELDEBEX.Client.Framework.Attributes;
-using PELDEBEX.Client.Framework.Gadget;
 
 namespace PELDEBEX.Client.Dashboard.Gadget.SocialNetwork
 {
