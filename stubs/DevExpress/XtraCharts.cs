@@ -11,7 +11,7 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraCharts
 {
-    public enum ViewType { Funnel }
+    public enum ViewType { Funnel, Pie, Bar }
 
     public enum PointView { Argument, Values, ArgumentAndValues }
 
@@ -60,6 +60,22 @@ namespace DevExpress.XtraCharts
     {
     }
 
+    public class PieSeriesLabel : SeriesLabelBase
+    {
+    }
+
+    public class PieSeriesView : SeriesViewBase
+    {
+    }
+
+    public class BarSeriesLabel : SeriesLabelBase
+    {
+    }
+
+    public class SideBySideBarSeriesView : SeriesViewBase
+    {
+    }
+
     public class PercentOptions
     {
         public bool ValueAsPercent { get; set; }
@@ -101,6 +117,14 @@ namespace DevExpress.XtraCharts
                 case ViewType.Funnel:
                     View = new FunnelSeriesView();
                     Label = new FunnelSeriesLabel();
+                    break;
+                case ViewType.Pie:
+                    View = new PieSeriesView();
+                    Label = new PieSeriesLabel();
+                    break;
+                case ViewType.Bar:
+                    View = new SideBySideBarSeriesView();
+                    Label = new BarSeriesLabel();
                     break;
             }
         }

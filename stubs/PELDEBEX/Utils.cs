@@ -93,3 +93,11 @@ namespace PELDEBEX.Library.FormLibrary
         }
     }
 }
+
+namespace PELDEBEX.Client.Language
+{
+    /// <summary>String keys; each area of the gadgets adds its own in a file of its own.</summary>
+    public static partial class LanguageID
+    {
+    }
+}
