@@ -88,6 +88,7 @@ namespace Gadget.Tests
                 var filter = Harness.Field<ComboBoxEdit>(shown.Gadget, "m_cboFilter");
                 shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Sent: 2", "Opened: 3", "Bounced: 1", "Unsubscribed: 1")));
                 Assert.Equal(new[] { "All bulk e-mails", "Newsletter", "Invitation" }, filter.Properties.Items.Cast<object>().Select(i => i.ToString()));
+                shown.Pump(); // the first show loads twice (the filter's first selection reloads); a user picks after that
 
                 filter.SelectedIndex = 2;
                 shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Opened: 2", "Unsubscribed: 1")));
@@ -105,26 +106,23 @@ namespace Gadget.Tests
             {
                 var chart = Harness.Field<ChartControl>(shown.Gadget, "m_cht");
                 var filter = Harness.Field<ComboBoxEdit>(shown.Gadget, "m_cboFilter");
-                shown.PumpUntil(() => filter.Properties.Items.Count == 3);
+                shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Sent: 1", "Opened: 2", "Bounced: 2")));
+                shown.Pump();
                 filter.SelectedIndex = 2;
                 shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Opened: 1", "Bounced: 2")));
 
                 // A new mailing listed first moves the chosen one down; the next load keeps it.
                 store.BulkEmails.Insert(0, new BulkEmailItem { Id = Guid.NewGuid(), Label = "Offer", Recipients = { new BulkEmailRecipient { Status = "Clicked" } } });
                 Harness.Field<Timer>(shown.Gadget, "tmrRefresh").Interval = 100;
-                shown.PumpUntil(() => filter.Properties.Items.Count == 4);
-                shown.Pump();
-                Assert.Equal("Invitation", filter.SelectedItem.ToString());
-                Assert.Equal(Pie("Opened: 1", "Bounced: 2"), chart.GetLines());
+                shown.PumpUntil(() => filter.Properties.Items.Count == 4 && filter.SelectedIndex == 3 && chart.GetLines().SequenceEqual(Pie("Opened: 1", "Bounced: 2")));
 
                 store.BulkEmails.Remove(chosen);
-                shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Clicked: 1", "Sent: 1", "Opened: 1")));
-                Assert.Equal(0, filter.SelectedIndex);
+                shown.PumpUntil(() => filter.SelectedIndex == 0 && chart.GetLines().SequenceEqual(Pie("Clicked: 1", "Sent: 1", "Opened: 1")));
             }
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task DownloadWorkerWritesTheEmailToAFileAndReportsProgress()
+        public void DownloadWorkerWritesTheEmailToAFileAndReportsProgress()
         {
             var store = Harness.NewStore();
             var content = string.Concat(Enumerable.Range(0, 1000).Select(i => "line " + i + "\n"));
@@ -133,7 +131,11 @@ namespace Gadget.Tests
 
             var worker = new DownloadWorker();
             worker.WorkerProgress += (done, total, message) => progress.Add((done, total));
-            var path = await worker.RunAsync(email.Id);
+            // Not an async test: after an await xunit may run the next tests on another thread, and
+            // Mono's WinForms then no longer pumps the forms they show.
+#pragma warning disable xUnit1031
+            var path = worker.RunAsync(email.Id).Result;
+#pragma warning restore xUnit1031
 
             Assert.Equal(content, File.ReadAllText(path));
             Assert.Equal(new long[] { 4096, 8192, content.Length }, progress.Select(p => p.done));
