@@ -140,6 +140,7 @@ namespace Gadget.Tests
             Assert.Equal(content, File.ReadAllText(path));
             Assert.Equal(new long[] { 4096, 8192, content.Length }, progress.Select(p => p.done));
             Assert.All(progress, p => Assert.Equal(content.Length, p.total));
+            File.Delete(path);
         }
     }
 }
