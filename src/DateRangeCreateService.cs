@@ -229,9 +229,9 @@ public class DateRangeCreateService : IDateRangeCreateService
 				endTime = currentTime.AddDays(1);
 			}
 
-			// The quarter number is put into the format string, so for April 2024 the pattern "y2
-			// \Q{0}" renders the month and year followed by "Q" and "{0}".
-			var dataRange = new DateRange(startTime.ToUniversalTime(), endTime.ToUniversalTime(), startTime.ToString(string.Format("y{0} \\Q{{0}}", quater)));
+			// The quarter number is put into the format string, so for April 2024 the pattern
+			// "yyyy \Q2" renders "2024 Q2".
+			var dataRange = new DateRange(startTime.ToUniversalTime(), endTime.ToUniversalTime(), startTime.ToString(string.Format("yyyy \\Q{0}", quater)));
 
 			dateRanges.Add(dataRange);
 		}
@@ -259,7 +259,7 @@ public class DateRangeCreateService : IDateRangeCreateService
 				end = currentTime.AddDays(1);
 			}
 
-			var dataRange = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(), start.ToString("Y"));
+			var dataRange = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(), start.ToString("yyyy"));
 
 			dateRanges.Add(dataRange);
 		}

@@ -5,14 +5,12 @@ using System.Text;
 using System.Windows.Forms;
 using PELDEBEX.Client.Framework.Attributes;
 using PELDEBEX.Client.Framework.Business;
-using PELDEBEX.Client.Framework.Gadget;
 using PELDEBEX.Client.Global;
 using PELDEBEX.Client.Language;
-using PELDEBEX.ServerCluster.Opportunity;
+using PELDEBEX.ServerCluster.Module;
 using DevExpress.XtraEditors.Controls;
 using PELDEBEX.Client.Access.Proxy;
 using PELDEBEX.Client.Access.Cache;
-using PELDEBEX.Client.Framework.Item.Configuration;
 
 namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 {
@@ -49,7 +47,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         /// Restores the saved span and user selection before the first Populate, so the chart is
         /// drawn once with the saved settings.
         /// </summary>
-        private void ctrlTotalSalesByQuaterGadget_Load(object sender, EventArgs e)
+        private async void ctrlTotalSalesByQuaterGadget_Load(object sender, EventArgs e)
         {
             #region just for config
             // A saved configuration counts only when it has a user list; without one every listed
@@ -93,7 +91,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                 }
 
             #endregion
-            Populate();
+            var (groups, data) = await Populate();
+            RefreshView(groups, data);
         }
 
         protected override void InitSelector()
@@ -295,9 +294,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         /// <param name="userId">The group that the data is for.</param>
         /// <returns>A mapping for x values to data to display for
         /// the specified group.</returns>
-        protected override IDictionary<string, double> GetData(Guid userId)
+        protected override IDictionary<string, decimal> GetData(Guid userId)
         {
-            IDictionary<String, double> res = new Dictionary<String, double>();
+            IDictionary<String, decimal> res = new Dictionary<String, decimal>();
             // Data follows the span selected in the combo box when the chart is populated; with
             // none selected each user gets an empty series.
             ShowXAxis<int, String> axis = m_cboXAxis.SelectedItem as ShowXAxis<int, String>;
@@ -306,7 +305,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             if (m_XAxisDates[axis] == null)
                 return res;
             // The server totals sales for the user within each range, keyed by range label.
-            res = ServerProvider.Server.OpportunityDB.ReadTotalSales(userId, m_XAxisDates[axis]);
+            res = ServerProvider.Server.OpportunityDB.LoadTotalSales(userId, m_XAxisDates[axis]);
             return res;
         }
 

@@ -154,7 +154,7 @@ namespace DevExpress.XtraCharts
         public DefaultBoolean Visibility { get; set; }
     }
 
-    public class ChartControl : Control, ISupportInitialize
+    public partial class ChartControl : Control, ISupportInitialize
     {
         public ChartControl()
         {
@@ -185,8 +185,12 @@ namespace DevExpress.XtraCharts
                 lines.Add(series.Name);
                 lines.AddRange(series.Points.Select(p => "  " + p.Argument + ": " + string.Join(", ", p.Values)));
             }
+            AddDiagramLines(lines);
             return lines;
         }
+
+        /// <summary>Adds the diagram's text (axis titles), where a diagram is set.</summary>
+        partial void AddDiagramLines(List<string> lines);
 
         private void Redraw()
         {
