@@ -12,7 +12,7 @@ namespace DevExpress.XtraCharts
     public class AxisTitle
     {
         public string Text { get; set; }
-        public DefaultBoolean Visibility { get; set; }
+        public DefaultBoolean Visibility { get; set; } = DefaultBoolean.Default;
     }
 
     public class Axis
