@@ -216,7 +216,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             try
             {
                 // Fetch data
-                var data = await Task.Run(() => GetData());
+                var data = await System.Threading.Tasks.Task.Run(() => GetData());
                 return data;
 
             }

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using PELDEBEX.Client.Framework;
 using PELDEBEX.Client.Framework.Attributes;
 using System.ComponentModel;
-using PELDEBEX.ServerCluster.Caller;
 
 namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 {
