@@ -187,6 +187,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
             // Stores the selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
+            // The users are kept too: the span is restored only from a config that holds them.
+            m_config.UsersValue = m_chbSeries.EditValue.ToString();
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
         }

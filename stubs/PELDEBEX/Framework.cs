@@ -55,7 +55,7 @@ namespace PELDEBEX.Client.Framework
 
         public void PerformAction<T, TKey>(TKey key, object sender, Generic.NewEventArgs<T> args)
         {
-            PerformAction(key.ToString(), sender, args);
+            PerformAction(key.ToString(), sender, (EventArgs)args);
         }
 
         public void ShowUI(bool modal, Form owner, bool activate = true)
