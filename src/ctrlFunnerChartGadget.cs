@@ -40,6 +40,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected Label m_lblCreatedBy;
         private ChartControl m_cht;
         private Timer tmrRefresh;
+        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
 
         #endregion
 
@@ -187,8 +188,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
             // Stores the selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
-            // The users are kept too: the span is restored only from a config that holds them.
-            m_config.UsersValue = m_chbSeries.EditValue.ToString();
+            // The users are kept too, as the span is restored only from a config that holds them.
+            m_config.UsersValue = m_config.UsersValue ?? m_chbSeries.EditValue.ToString();
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
         }
@@ -217,9 +218,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data
-                var data = await System.Threading.Tasks.Task.Run(() => GetData());
-                return data;
+                // Fetch data; every caller gets the data of the last load asked for, so an older load that ends last draws no stale chart
+                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
+                do { data = m_load; await data; } while (data != m_load);
+                return data.Result;
 
             }
             catch (Exception ex)

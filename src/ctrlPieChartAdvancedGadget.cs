@@ -62,6 +62,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
         }
 
+        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
+
         #endregion
 
         #region Properties
@@ -121,7 +123,14 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             // Refresh
             RefreshView(view);
 
-            SaveConfig();
+            if (m_config == null)
+            {
+                m_config = new ConfigObj();
+            }
+            m_config.UsersValue = m_chbSeries.EditValue.ToString();
+
+            // Update config
+            ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
         }
 
         private async void m_cboXAxis_SelectedIndexChanged(object c, EventArgs e)
@@ -130,21 +139,15 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             // Refresh
             RefreshView(view);
 
-            SaveConfig();
-        }
-
-        /// <summary>
-        /// Keeps both the checked users and the span, so a saved config always restores both.
-        /// </summary>
-        private void SaveConfig()
-        {
             if (m_config == null)
             {
                 m_config = new ConfigObj();
             }
-            m_config.UsersValue = m_chbSeries.EditValue.ToString();
             // The selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
+            // The users are kept too, as the span is restored only from a config that holds them;
+            // saved users are left alone, as a restore may not have checked them yet.
+            m_config.UsersValue = m_config.UsersValue ?? m_chbSeries.EditValue.ToString();
 
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
@@ -161,8 +164,11 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data
-                return await System.Threading.Tasks.Task.Run(() => GetData());
+                // Fetch data. A restore can ask for several loads at once: every caller gets the
+                // data of the last one asked for, so an older load that ends last draws no stale chart.
+                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
+                do { data = m_load; await data; } while (data != m_load);
+                return data.Result;
             }
             catch (Exception ex)
             {
