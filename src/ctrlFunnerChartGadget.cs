@@ -155,7 +155,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected async void m_chbUsers_EditValueChanged(object sender, EventArgs e)
         {
             // The chart is redrawn before the choice is saved, so ConfigChanged fires only after
-            // the awaited load finishes; a second change during the load can finish first.
+            // the awaited load finishes.
             var view = await Populate();
             // Refresh
             RefreshView(view);

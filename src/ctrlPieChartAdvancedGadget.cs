@@ -31,8 +31,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected ComboBoxEdit m_cboXAxis;
         protected Label m_lblUsers;
         protected CheckedComboBoxEdit m_chbSeries;
-        protected Label m_lblCreatedBy;
         private ChartControl m_cht;
+        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
 
         #endregion
 
@@ -61,8 +61,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                 return Label;
             }
         }
-
-        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
 
         #endregion
 
@@ -117,7 +115,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             m_chbSeries.EditValueChanged += m_chbUsers_EditValueChanged;
         }
 
-        protected async void m_chbUsers_EditValueChanged(object sender, EventArgs e)
+        private async void m_chbUsers_EditValueChanged(object sender, EventArgs e)
         {
             var view = await Populate();
             // Refresh
@@ -293,7 +291,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             this.m_cboXAxis = new DevExpress.XtraEditors.ComboBoxEdit();
             this.m_lblUsers = new System.Windows.Forms.Label();
             this.m_chbSeries = new DevExpress.XtraEditors.CheckedComboBoxEdit();
-            this.m_lblCreatedBy = new System.Windows.Forms.Label();
             this.m_cht = new DevExpress.XtraCharts.ChartControl();
             ((System.ComponentModel.ISupportInitialize)(this.m_cboXAxis.Properties)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.m_chbSeries.Properties)).BeginInit();
@@ -330,15 +327,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             this.m_chbSeries.Size = new System.Drawing.Size(125, 20);
             this.m_chbSeries.TabIndex = 61;
             // 
-            // m_lblCreatedBy
-            // 
-            this.m_lblCreatedBy.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.m_lblCreatedBy.AutoSize = true;
-            this.m_lblCreatedBy.Location = new System.Drawing.Point(235, 434);
-            this.m_lblCreatedBy.Name = "m_lblCreatedBy";
-            this.m_lblCreatedBy.Size = new System.Drawing.Size(37, 13);
-            this.m_lblCreatedBy.TabIndex = 60;
-            // 
             // m_cht
             // 
             this.m_cht.BorderOptions.Visibility = DevExpress.Utils.DefaultBoolean.False;
@@ -357,7 +345,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             this.Controls.Add(this.m_cboXAxis);
             this.Controls.Add(this.m_lblUsers);
             this.Controls.Add(this.m_chbSeries);
-            this.Controls.Add(this.m_lblCreatedBy);
             this.Name = "ctrlPieChartAdvancedGadget";
             this.Size = new System.Drawing.Size(406, 454);
             ((System.ComponentModel.ISupportInitialize)(this.m_cboXAxis.Properties)).EndInit();

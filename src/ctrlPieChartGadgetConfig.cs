@@ -25,7 +25,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
 
         private static readonly ILogger _logger = AppLogger.CreateLogger(MethodBase.GetCurrentMethod()?.DeclaringType);
 
-        protected ConfigObj m_config;
+        private ConfigObj m_config;
 
         private IContainer components;
         protected ComboBoxEdit m_cboShow;
