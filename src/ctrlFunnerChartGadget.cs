@@ -40,6 +40,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected Label m_lblCreatedBy;
         private ChartControl m_cht;
         private Timer tmrRefresh;
+        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
 
         #endregion
 
@@ -154,7 +155,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected async void m_chbUsers_EditValueChanged(object sender, EventArgs e)
         {
             // The chart is redrawn before the choice is saved, so ConfigChanged fires only after
-            // the awaited load finishes; a second change during the load can finish first.
+            // the awaited load finishes.
             var view = await Populate();
             // Refresh
             RefreshView(view);
@@ -187,6 +188,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
             // Stores the selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
+            // The users are kept too, as the span is restored only from a config that holds them.
+            m_config.UsersValue = m_config.UsersValue ?? m_chbSeries.EditValue.ToString();
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
         }
@@ -215,9 +218,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data
-                var data = await Task.Run(() => GetData());
-                return data;
+                // Fetch data; every caller gets the data of the last load asked for, so an older load that ends last draws no stale chart
+                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
+                do { data = m_load; await data; } while (data != m_load);
+                return data.Result;
 
             }
             catch (Exception ex)
