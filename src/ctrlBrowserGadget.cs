@@ -100,8 +100,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
 
         public override string Title
         {
-            // In child types
-            get { return "Web Browser"; }
+            // In child types: their [Module] caption where it has text, else "Web Browser"
+            get { return string.IsNullOrEmpty(base.Title) ? "Web Browser" : base.Title; }
         }
 
         public bool IsAddressVisible

@@ -185,8 +185,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 					LanguageService.GetString("Gadget.Dashboard.Sales.SpanByQuarter.LastThreeQuarters")), 
 				DateTimeInformation.LastThreeQuarter);
 
-			// This entry shares the label "ThisYear" with the next one, so restoring by label
-			// always selects the first entry carrying that label.
+			// This entry shares the unit "ThisYear" with the next one; their labels differ, so
+			// restoring by label selects this entry itself.
 			m_xAxisMapping.Add(
 				new ShowXAxis<int, string>(
 					1, 

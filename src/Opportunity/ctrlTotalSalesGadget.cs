@@ -64,9 +64,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 					{
 						var dateRange = (ShowXAxis<int, string>)item;
 
-						// The span is matched by label text, and several entries share a label
-						// (two "ThisWeek", two "ThisMonth", three "ThisYear"). So a saved span
-						// always comes back as the first entry with that label.
+						// The span is matched by label text; every entry's label is distinct
+						// (only the units repeat), so a saved span comes back as itself.
 						if (dateRange.Label.Equals(m_config.SpanValue))
 						{
 							m_cboXAxis.SelectedItem = dateRange;

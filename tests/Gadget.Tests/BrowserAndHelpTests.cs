@@ -53,7 +53,7 @@ namespace Gadget.Tests
 
         [Theory]
         [InlineData(typeof(ctrlFacebook), "http://www.facebook.com", "Facebook")]
-        [InlineData(typeof(CtrlTwitter), "https://twitter.com", "Web Browser")]
+        [InlineData(typeof(CtrlTwitter), "https://twitter.com", "Twitter")]
         public void SocialGadgetsOpenTheirFixedPageWithoutAnAddressBox(Type gadgetType, string url, string title)
         {
             Harness.NewStore();
