@@ -34,6 +34,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected CheckedComboBoxEdit m_chbSeries;
         private ChartControl m_cht;
         private Timer tmrRefresh;
+        private Task<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)> m_load = System.Threading.Tasks.Task.FromResult<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)>(default);
 
         #endregion
 
@@ -192,7 +193,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             {
                 m_config = new ConfigObj();
             }
-            m_config.UsersValue = m_chbSeries.EditValue.ToString();
+            m_config.UsersValue = Convert.ToString(m_chbSeries.EditValue);
             // The selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue?.ToString();
 
@@ -206,8 +207,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data
-                return await System.Threading.Tasks.Task.Run(() =>
+                // Fetch data; every caller gets the data of the last load asked for, so an older
+                // load that ends last draws no stale chart.
+                var load = m_load = System.Threading.Tasks.Task.Run(() =>
                 {
                     var groups = GetGroups().ToList();
                     IDictionary<T, IDictionary<string, decimal>> data = new Dictionary<T, IDictionary<string, decimal>>();
@@ -217,6 +219,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                     }
                     return ((IEnumerable<T>)groups, data);
                 });
+                do { load = m_load; await load; } while (load != m_load);
+                return load.Result;
             }
             catch (Exception ex)
             {

@@ -166,9 +166,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                 m_config = new ConfigObj();
 
             }
-            // EditValue is stored as its string form; a null EditValue throws here after the chart
-            // has already been refreshed.
-            m_config.UsersValue = m_chbSeries.EditValue.ToString();
+            // EditValue is stored as its string form; a null EditValue (cleared) is stored as empty,
+            // as when no user is checked.
+            m_config.UsersValue = Convert.ToString(m_chbSeries.EditValue);
 
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
@@ -189,7 +189,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             // Stores the selected item's string form, which for a ShowXAxis item is its Label.
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
             // The users are kept too, as the span is restored only from a config that holds them.
-            m_config.UsersValue = m_config.UsersValue ?? m_chbSeries.EditValue.ToString();
+            m_config.UsersValue = m_config.UsersValue ?? Convert.ToString(m_chbSeries.EditValue);
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
         }

@@ -185,6 +185,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                             // this gadget.
                             hlItem.OpenLink -= new OpenLinkEventHandler(edit_OpenLink);
                             m_tableLayoutPanel.Controls.Remove(hlItem);
+                            hlItem.Dispose();
                             rowsToRemove.Add(m_tableLayoutPanel.RowStyles[i]);
                         }
                     }

@@ -125,7 +125,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             {
                 m_config = new ConfigObj();
             }
-            m_config.UsersValue = m_chbSeries.EditValue.ToString();
+            m_config.UsersValue = Convert.ToString(m_chbSeries.EditValue);
 
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));
@@ -145,7 +145,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             m_config.SpanValue = m_cboXAxis.EditValue.ToString();
             // The users are kept too, as the span is restored only from a config that holds them;
             // saved users are left alone, as a restore may not have checked them yet.
-            m_config.UsersValue = m_config.UsersValue ?? m_chbSeries.EditValue.ToString();
+            m_config.UsersValue = m_config.UsersValue ?? Convert.ToString(m_chbSeries.EditValue);
 
             // Update config
             ConfigChanged?.Invoke(this, XmlDataClass.ToXml(m_config));

@@ -30,6 +30,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         private PanelControl m_pnlConfig;
         private ChartControl m_cht;
         private Timer tmrRefresh;
+        private Task<IDictionary<string, double>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, double>>(null);
 
         #endregion
 
@@ -156,9 +157,11 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             try
             {
                 OnPopulate();
-                // Fetch data
-                var data = await System.Threading.Tasks.Task.Run(() => GetData());
-                return data;
+                // Fetch data; every caller gets the data of the last load asked for, so an older
+                // load that ends last draws no stale chart.
+                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
+                do { data = m_load; await data; } while (data != m_load);
+                return data.Result;
             }
             catch (Exception ex)
             {

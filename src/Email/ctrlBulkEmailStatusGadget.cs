@@ -72,8 +72,17 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
         Filter.Properties.Items.Add(new FilterItem(System.Guid.Empty,
             LanguageService.GetString("Module.Dashboard.Email.BulkStatus.AllBulkEmails")));
 
-        foreach (var bulkEmail in ServerProvider.Server.BulkEmailItemDB.LoadAll())
-            Filter.Properties.Items.Add(new FilterItem(bulkEmail.Id, bulkEmail.Label));
+        try
+        {
+            foreach (var bulkEmail in ServerProvider.Server.BulkEmailItemDB.LoadAll())
+                Filter.Properties.Items.Add(new FilterItem(bulkEmail.Id, bulkEmail.Label));
+        }
+        catch
+        {
+            // A failed server call resets the flag too, so a later populate can rebuild the list.
+            m_FiltersPoulated = false;
+            throw;
+        }
 
         // No earlier choice, or "all" chosen, falls back to index 0.
         if (selectedItem == null || selectedItem.ID == System.Guid.Empty)

@@ -68,13 +68,13 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Event
         }
 
         /// <summary>
-        /// ParamData holds parameters separated by ";;", and empty segments are dropped, which
-        /// shifts the placeholder indexes after them.
+        /// ParamData holds parameters separated by ";;"; an empty segment keeps its place, so each
+        /// parameter fills the placeholder of its own index.
         /// </summary>
         private string GetMessage(EventLog item)
         {
             string message = LanguageService.GetString(item.MessageKey);
-            string[] args = item.ParamData.Split(new string[] { ";;" }, StringSplitOptions.RemoveEmptyEntries);
+            string[] args = item.ParamData.Split(new string[] { ";;" }, StringSplitOptions.None);
             int index;
             for (index = 0; index < args.Length; index++)
             {

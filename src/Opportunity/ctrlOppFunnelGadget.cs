@@ -210,15 +210,15 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             FunnelPointOptions pointOptions = new FunnelPointOptions
             {
                 PointView = PointView.ArgumentAndValues,
-                Pattern = "{A}: " + strCurrencyDefault
+                Pattern = "{A}: {V:N0} " + strCurrencyDefault
             };
 
             // Values are shown as whole numbers rather than percentages, with no decimal places.
             pointOptions.PercentOptions.ValueAsPercent = false;
             pointOptions.ValueNumericOptions.Format = NumericFormat.Number;
             pointOptions.ValueNumericOptions.Precision = 0;
-            // Only the pattern is applied to the series label; the label reads as the argument
-            // followed by the default currency code.
+            // Only the pattern is applied to the series label, so it carries that value format
+            // (N0): the label reads as the argument, the amount and the default currency code.
             series.Label.TextPattern = pointOptions.Pattern;   
         }
 

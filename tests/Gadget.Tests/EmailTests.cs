@@ -118,6 +118,40 @@ namespace Gadget.Tests
 
                 store.BulkEmails.Remove(chosen);
                 shown.PumpUntil(() => filter.SelectedIndex == 0 && chart.GetLines().SequenceEqual(Pie("Clicked: 1", "Sent: 1", "Opened: 1")));
+
+                // A load whose server call fails leaves the list to be rebuilt by the next one.
+                CrmStore.Current = null;
+                shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie()));
+                CrmStore.Current = store;
+                Mailing(store, "Renewal", "Sent");
+                shown.PumpUntil(() => filter.Properties.Items.Count == 4 && chart.GetLines().SequenceEqual(Pie("Clicked: 1", "Sent: 2", "Opened: 1")));
+            }
+        }
+
+        /// <summary>The bulk e-mail gadget whose first load answers last.</summary>
+        private class BulkEmailStatusWithSlowFirstLoad : ctrlBulkEmailStatusGadget
+        {
+            public readonly SlowFirstLoad Gate = new SlowFirstLoad();
+
+            protected override IDictionary<string, double> GetData() => Gate.Hold(base.GetData());
+        }
+
+        [Fact]
+        public void AnOlderLoadThatEndsLastDoesNotRedrawTheBulkEmailStatus()
+        {
+            var store = Harness.NewStore();
+            Mailing(store, "Newsletter", "Sent");
+            Mailing(store, "Invitation", "Opened");
+            using (var shown = Harness.Show(new BulkEmailStatusWithSlowFirstLoad()))
+            {
+                var chart = Harness.Field<ChartControl>(shown.Gadget, "m_cht");
+                shown.Pump();
+                Harness.Field<ComboBoxEdit>(shown.Gadget, "m_cboFilter").SelectedIndex = 2;
+                shown.PumpUntil(() => chart.GetLines().SequenceEqual(Pie("Opened: 1")));
+
+                shown.Gadget.Gate.Release.Set();
+                shown.Pump();
+                Assert.Equal(Pie("Opened: 1"), chart.GetLines());
             }
         }
 

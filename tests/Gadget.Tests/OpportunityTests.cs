@@ -102,7 +102,33 @@ namespace Gadget.Tests
                 var expected = Pie("Open: 3500", "Won: 8450", "Lost: 800");
                 shown.PumpUntil(() => Lines(shown.Gadget).SequenceEqual(expected));
 
-                Assert.Equal("{A}: EUR", Harness.Field<ChartControl>(shown.Gadget, "m_cht").Series[0].Label.TextPattern);
+                Assert.Equal("{A}: {V:N0} EUR", Harness.Field<ChartControl>(shown.Gadget, "m_cht").Series[0].Label.TextPattern);
+            }
+        }
+
+        /// <summary>The funnel whose first load answers last.</summary>
+        private class FunnelWithSlowFirstLoad : ctrlOppFunnelGadget
+        {
+            public readonly SlowFirstLoad Gate = new SlowFirstLoad();
+
+            protected override IDictionary<string, decimal> GetData() => Gate.Hold(base.GetData());
+        }
+
+        [Fact]
+        public void AnOlderLoadThatEndsLastDoesNotRedrawTheFunnel()
+        {
+            Seed(true);
+            using (var shown = Harness.Show(new FunnelWithSlowFirstLoad()))
+            {
+                shown.Pump();
+                var span = Harness.Field<ComboBoxEdit>(shown.Gadget, "m_cboXAxis");
+                span.SelectedIndex = Enumerable.Range(0, span.Properties.Items.Count).First(i => span.Properties.Items[i].ToString() == "Last year");
+                var expected = Pie("Won: 1650", "Lost: 800");
+                shown.PumpUntil(() => shown.Configs.Count == 1 && Lines(shown.Gadget).SequenceEqual(expected));
+
+                shown.Gadget.Gate.Release.Set();
+                shown.Pump();
+                Assert.Equal(expected, Lines(shown.Gadget));
             }
         }
 

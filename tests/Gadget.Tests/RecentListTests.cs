@@ -187,9 +187,8 @@ namespace Gadget.Tests
         {
             var store = Harness.NewStore();
             var when = DateTime.UtcNow;
-            // "Contact" is a known parameter and is translated; the empty segment is dropped, so
-            // the raw name fills {1}.
-            store.Events.Add(new EventLog { Id = Guid.NewGuid(), Timestamp = when, MessageKey = "Event.Message.ItemCreated", ParamData = "Contact;;;;Ivan", UserId = store.LoginUserId });
+            // "Contact" is a known parameter and is translated; the raw name fills {1}.
+            store.Events.Add(new EventLog { Id = Guid.NewGuid(), Timestamp = when, MessageKey = "Event.Message.ItemCreated", ParamData = "Contact;;Ivan", UserId = store.LoginUserId });
             store.Events.Add(new EventLog { Id = Guid.NewGuid(), Timestamp = when, MessageKey = "Event.Message.Login", ParamData = "Other", UserId = Guid.NewGuid() });
 
             using (var shown = Harness.Show(new ctrlRecentEventsGadget()))

@@ -74,6 +74,32 @@ namespace Gadget.Tests
             }
         }
 
+        /// <summary>The total sales gadget whose first load answers last.</summary>
+        private class TotalSalesWithSlowFirstLoad : ctrlTotalSalesGadget
+        {
+            public readonly SlowFirstLoad Gate = new SlowFirstLoad();
+
+            protected override IDictionary<string, decimal> GetData(Guid userId) => Gate.Hold(base.GetData(userId));
+        }
+
+        [Fact]
+        public void AnOlderLoadThatEndsLastDoesNotRedrawTheSales()
+        {
+            var store = Harness.NewStore();
+            Sale(store, store.LoginUserId, 8500, DateTime.Today);
+            using (var shown = Harness.Show(new TotalSalesWithSlowFirstLoad()))
+            {
+                shown.Pump();
+                Harness.Field<ComboBoxEdit>(shown.Gadget, "m_cboXAxis").SelectedIndex = 4;
+                var expected = new[] { "Test User", "  " + Year + ": 8500", "Y axis: Currency" };
+                shown.PumpUntil(() => shown.Configs.Count == 1 && Lines(shown.Gadget).SequenceEqual(expected));
+
+                shown.Gadget.Gate.Release.Set();
+                shown.Pump();
+                Assert.Equal(expected, Lines(shown.Gadget));
+            }
+        }
+
         [Fact]
         public void QuarterlySalesShowsAUserOnlyTheirOwnQuartersOfTheSavedSpan()
         {
