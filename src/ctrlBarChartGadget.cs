@@ -34,7 +34,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected CheckedComboBoxEdit m_chbSeries;
         private ChartControl m_cht;
         private Timer tmrRefresh;
-        private Task<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)> m_load = System.Threading.Tasks.Task.FromResult<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)>(default);
+        private readonly LatestLoad<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)> m_load = new LatestLoad<(IEnumerable<T>, IDictionary<T, IDictionary<string, decimal>>)>();
 
         #endregion
 
@@ -207,9 +207,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data; every caller gets the data of the last load asked for, so an older
-                // load that ends last draws no stale chart.
-                var load = m_load = System.Threading.Tasks.Task.Run(() =>
+                // Fetch data; every caller gets the data of the last load asked for
+                return await m_load.Run(() =>
                 {
                     var groups = GetGroups().ToList();
                     IDictionary<T, IDictionary<string, decimal>> data = new Dictionary<T, IDictionary<string, decimal>>();
@@ -219,8 +218,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget
                     }
                     return ((IEnumerable<T>)groups, data);
                 });
-                do { load = m_load; await load; } while (load != m_load);
-                return load.Result;
             }
             catch (Exception ex)
             {

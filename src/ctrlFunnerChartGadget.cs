@@ -40,7 +40,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected Label m_lblCreatedBy;
         private ChartControl m_cht;
         private Timer tmrRefresh;
-        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
+        private readonly LatestLoad<IDictionary<string, decimal>> m_load = new LatestLoad<IDictionary<string, decimal>>();
 
         #endregion
 
@@ -218,10 +218,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data; every caller gets the data of the last load asked for, so an older load that ends last draws no stale chart
-                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
-                do { data = m_load; await data; } while (data != m_load);
-                return data.Result;
+                // Fetch data; every caller gets the data of the last load asked for
+                return await m_load.Run(() => GetData());
 
             }
             catch (Exception ex)

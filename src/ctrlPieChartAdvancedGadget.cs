@@ -32,7 +32,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected Label m_lblUsers;
         protected CheckedComboBoxEdit m_chbSeries;
         private ChartControl m_cht;
-        private Task<IDictionary<string, decimal>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, decimal>>(null);
+        private readonly LatestLoad<IDictionary<string, decimal>> m_load = new LatestLoad<IDictionary<string, decimal>>();
 
         #endregion
 
@@ -162,11 +162,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data. A restore can ask for several loads at once: every caller gets the
-                // data of the last one asked for, so an older load that ends last draws no stale chart.
-                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
-                do { data = m_load; await data; } while (data != m_load);
-                return data.Result;
+                // Fetch data; every caller gets the data of the last load asked for
+                return await m_load.Run(() => GetData());
             }
             catch (Exception ex)
             {

@@ -30,7 +30,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         private PanelControl m_pnlConfig;
         private ChartControl m_cht;
         private Timer tmrRefresh;
-        private Task<IDictionary<string, double>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, double>>(null);
+        private readonly LatestLoad<IDictionary<string, double>> m_load = new LatestLoad<IDictionary<string, double>>();
 
         #endregion
 
@@ -157,11 +157,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             try
             {
                 OnPopulate();
-                // Fetch data; every caller gets the data of the last load asked for, so an older
-                // load that ends last draws no stale chart.
-                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
-                do { data = m_load; await data; } while (data != m_load);
-                return data.Result;
+                // Fetch data; every caller gets the data of the last load asked for
+                return await m_load.Run(() => GetData());
             }
             catch (Exception ex)
             {

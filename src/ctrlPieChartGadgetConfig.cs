@@ -32,7 +32,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected ChartControl m_chartPie;
         private bool m_blnPaused;
 
-        private Task<IDictionary<string, int>> m_load = System.Threading.Tasks.Task.FromResult<IDictionary<string, int>>(null);
+        private readonly LatestLoad<IDictionary<string, int>> m_load = new LatestLoad<IDictionary<string, int>>();
 
         #endregion
 
@@ -130,11 +130,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         {
             try
             {
-                // Fetch data. A restore can ask for several loads at once: every caller gets the
-                // data of the last one asked for, so an older load that ends last draws no stale chart.
-                var data = m_load = System.Threading.Tasks.Task.Run(() => GetData());
-                do { data = m_load; await data; } while (data != m_load);
-                return data.Result;
+                // Fetch data; every caller gets the data of the last load asked for
+                return await m_load.Run(() => GetData());
             }
             catch (Exception ex)
             {
