@@ -24,7 +24,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         GadgetDescription = "Module.Dashboard.Opportunity.Pipeline.Info.Text",
         ItemType = ItemType.Opportunity
         )]
-    public partial class ctrlOppFunnelGadget: ctrlFunnerChartGadget<Guid, int, string>
+    public partial class ctrlOppFunnelGadget: ctrlFunnelChartGadget<Guid, int, string>
     {
         /// <summary>
         /// Khoi tao lich

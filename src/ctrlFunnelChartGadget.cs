@@ -24,7 +24,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
     /// Base funnel gadget: subclasses fill the range selector, supply the point options and load
     /// the totals as name-to-value pairs.
     /// </summary>
-    public abstract class ctrlFunnerChartGadget<T, S, R> : BaseUserControl, IGadgetControl
+    public abstract class ctrlFunnelChartGadget<T, S, R> : BaseUserControl, IGadgetControl
         where S : IEquatable<S>
     {
         #region Fields
@@ -115,7 +115,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
 
         #region Construct and destruct
 
-        public ctrlFunnerChartGadget()
+        public ctrlFunnelChartGadget()
         {
             InitializeComponent();
             // InitSelector runs before the events are attached, so filling the selector here never
@@ -133,7 +133,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         /// </summary>
         private void InitEvents()
         {
-            this.Load += ctrlFunnerChartGadget_Load;
+            this.Load += ctrlFunnelChartGadget_Load;
 
             //Change X Axis
             m_cboXAxis.SelectedIndexChanged += m_cboXAxis_SelectedIndexChanged;
@@ -145,7 +145,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             tmrRefresh.Tick += tmrRefresh_Tick;
         }
 
-        private async void ctrlFunnerChartGadget_Load(object c, EventArgs e)
+        private async void ctrlFunnelChartGadget_Load(object c, EventArgs e)
         {
             var view = await Populate();
             // Refresh
@@ -459,7 +459,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             this.tmrRefresh.Enabled = true;
             this.tmrRefresh.Interval = 60000;
             // 
-            // ctrlFunnerChartGadget
+            // ctrlFunnelChartGadget
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
@@ -468,7 +468,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             this.Controls.Add(this.m_lblUsers);
             this.Controls.Add(this.m_chbSeries);
             this.Controls.Add(this.m_lblCreatedBy);
-            this.Name = "ctrlFunnerChartGadget";
+            this.Name = "ctrlFunnelChartGadget";
             this.Size = new System.Drawing.Size(406, 454);
             ((System.ComponentModel.ISupportInitialize)(this.m_cboXAxis.Properties)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.m_chbSeries.Properties)).EndInit();
