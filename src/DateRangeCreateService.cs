@@ -9,7 +9,7 @@ public class DateRangeCreateService : IDateRangeCreateService
 	private static readonly IDictionary<DateTimeInformation, Func<IList<DateRange>>> m_dateRangeCreate
 		= new Dictionary<DateTimeInformation, Func<IList<DateRange>>>()
 		{
-			[DateTimeInformation.AllDates] = CreateAlldate,
+			[DateTimeInformation.AllDates] = CreateAllDatesTime,
 			[DateTimeInformation.ThisWeek] = CreateThisWeekTime,
 			[DateTimeInformation.LastTwoWeeks] = CreateLastTwoWeeksTime,
 			[DateTimeInformation.ThisMonth] = CreateThisMonthTime,
@@ -23,8 +23,8 @@ public class DateRangeCreateService : IDateRangeCreateService
 			[DateTimeInformation.LastYearQuarter] = CreateLastYearQuarterTime,
 			[DateTimeInformation.LastTwoYearQuarter] = CreateLastTwoYearQuarterTime,
 			[DateTimeInformation.ThisYear] = CreateThisYearTime,
-			[DateTimeInformation.LastYear] = CreatLastYearTime,
-			[DateTimeInformation.LastTwoYears] = CreateLastTwoYeartTime,
+			[DateTimeInformation.LastYear] = CreateLastYearTime,
+			[DateTimeInformation.LastTwoYears] = CreateLastTwoYearsTime,
 		};
 
 	public IList<DateRange> GetDataRange(DateTimeInformation dateTimeInformation)
@@ -50,7 +50,7 @@ public class DateRangeCreateService : IDateRangeCreateService
 		}
 	}
 
-	private static IList<DateRange> CreateAlldate()
+	private static IList<DateRange> CreateAllDatesTime()
 	{
 		var start = SqlDateTime.MinValue.Value;
 		// The range stops at 1 December 9999 rather than DateTime.MaxValue.
@@ -88,18 +88,18 @@ public class DateRangeCreateService : IDateRangeCreateService
 		var start = currentTime.AddDays(-day).AddDays(-14);
 		var end = currentTime.AddDays(-day).AddDays(-7);
 
-		var run = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(), LanguageService.GetString(
+		var earlierWeek = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(), LanguageService.GetString(
 			"Module.Dashboard.Date.LastWeek"));
 
-		dateDatas.Add(run);
+		dateDatas.Add(earlierWeek);
 
 		start = currentTime.AddDays(-day).AddDays(-7);
 		end = currentTime.AddDays(-day);
 
-		var stop = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(),
+		var laterWeek = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(),
 			LanguageService.GetString("Module.Dashboard.Date.ThisTwoWeek"));
 
-		dateDatas.Add(stop);
+		dateDatas.Add(laterWeek);
 
 		return dateDatas;
 	}
@@ -161,12 +161,12 @@ public class DateRangeCreateService : IDateRangeCreateService
 		return CreateYearTime(true, 1);
 	}
 
-	private static IList<DateRange> CreatLastYearTime()
+	private static IList<DateRange> CreateLastYearTime()
 	{
 		return CreateYearTime(false, 1);
 	}
 
-	private static IList<DateRange> CreateLastTwoYeartTime()
+	private static IList<DateRange> CreateLastTwoYearsTime()
 	{
 		return CreateYearTime(false, 2);
 	}
@@ -188,16 +188,16 @@ public class DateRangeCreateService : IDateRangeCreateService
 
 			var start = new DateTime(timeNow.Year, timeNow.Month, 1);
 
-			var totalDay = new DateTime(timeNow.Year, timeNow.Month, 1).AddDays(DateTime.DaysInMonth(timeNow.Year, timeNow.Month));
+			var end = new DateTime(timeNow.Year, timeNow.Month, 1).AddDays(DateTime.DaysInMonth(timeNow.Year, timeNow.Month));
 
 			// The month that holds today is cut off at tomorrow's midnight, so no range reaches
 			// into the future.
-			if (totalDay > currentTime.AddDays(1))
+			if (end > currentTime.AddDays(1))
 			{
-				totalDay = currentTime.AddDays(1);
+				end = currentTime.AddDays(1);
 			}
 
-			var monthData = new DateRange(start.ToUniversalTime(), totalDay.ToUniversalTime(), start.ToString("Y"));
+			var monthData = new DateRange(start.ToUniversalTime(), end.ToUniversalTime(), start.ToString("Y"));
 
 			dataRanges.Add(monthData);
 		}
@@ -222,7 +222,7 @@ public class DateRangeCreateService : IDateRangeCreateService
 		{
 			var startTime = start.AddMonths(-3 * i);
 			var endTime = startTime.AddMonths(3);
-			var quater = (startTime.Month - 1) / 3 + 1;
+			var quarter = (startTime.Month - 1) / 3 + 1;
 
 			if (endTime > currentTime.AddDays(1))
 			{
@@ -231,7 +231,7 @@ public class DateRangeCreateService : IDateRangeCreateService
 
 			// The quarter number is put into the format string, so for April 2024 the pattern
 			// "yyyy \Q2" renders "2024 Q2".
-			var dataRange = new DateRange(startTime.ToUniversalTime(), endTime.ToUniversalTime(), startTime.ToString(string.Format("yyyy \\Q{0}", quater)));
+			var dataRange = new DateRange(startTime.ToUniversalTime(), endTime.ToUniversalTime(), startTime.ToString(string.Format("yyyy \\Q{0}", quarter)));
 
 			dateRanges.Add(dataRange);
 		}

@@ -245,25 +245,25 @@ namespace PELDEBEX.Client.Dashboard.Gadget
 
                 // Name of the series
                 var seriesName = LanguageService.GetString(LanguageStrings.DB_Not_Specified); // "Not Specified"
-                var pief = new Series(seriesName, ViewType.Funnel);
+                var series = new Series(seriesName, ViewType.Funnel);
 
                 if (data != null)
                 {
                     foreach (KeyValuePair<string, decimal> obj in data)
                     {
                         // Add value
-                        pief.Points.Add(new SeriesPoint(obj.Key, obj.Value));
+                        series.Points.Add(new SeriesPoint(obj.Key, obj.Value));
                     }
                 }
 
                 // Add the series
-                m_cht.Series.Add(pief);
+                m_cht.Series.Add(series);
 
                 // Update piece's options
-                SetPointOptions(pief);
+                SetPointOptions(series);
 
                 // Label options
-                ((FunnelSeriesLabel)pief.Label).Position = FunnelSeriesLabelPosition.RightColumn;
+                ((FunnelSeriesLabel)series.Label).Position = FunnelSeriesLabelPosition.RightColumn;
 
                 // Display legend
                 m_cht.Legend.Visibility = DevExpress.Utils.DefaultBoolean.True;

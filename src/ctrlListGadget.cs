@@ -52,12 +52,12 @@ namespace PELDEBEX.Client.Dashboard.Gadget
 
         private void Connect()
         {
-            Load += new EventHandler(ctrlEventClass_Load);
+            Load += new EventHandler(ctrlListGadget_Load);
             m_cboShow.SelectedIndexChanged += new EventHandler(m_cboShow_SelectedIndexChanged);
 
         }
 
-        private async void ctrlEventClass_Load(object c, EventArgs e)
+        private async void ctrlListGadget_Load(object c, EventArgs e)
         {
             // While paused, neither the list nor the configuration is refreshed.
             if (m_blnPaused) return;

@@ -41,11 +41,11 @@ public partial class ctrlRecentCompaniesGadget : ctrlListGadget<CompanyItem, int
         var moduleInstance = ModuleInfoCollection.InstanceOf()["Client.Company"].PrimaryModule;
         if (moduleInstance == null) moduleInstance = ModuleInfoCollection.InstanceOf()["Client.Company"].CreateModule(true);
         // Companies are keyed by CompanyId, not a generic Id, when building the entity reference.
-        var loadActivity = new LoadFormArgs(new Entity(EntityType.Company, item.CompanyId));
+        var loadCompany = new LoadFormArgs(new Entity(EntityType.Company, item.CompanyId));
 
         // The detail is loaded before the UI is shown, so the window appears with the selected
         // company.
-        moduleInstance.PerformAction("Display.company.detail", null, loadActivity);
+        moduleInstance.PerformAction("Display.company.detail", null, loadCompany);
         moduleInstance.ShowUI(false, Global.Global.FrmMain, true);
     }
 

@@ -26,10 +26,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Email
         public DownloadWorker()
         {
             m_emailDB = ServerProvider.Server.EmailDB;
-            m_emailDB.OnProgress += new ProgressEventDlg(m_autoUpdateDB_OnProgress);
+            m_emailDB.OnProgress += new ProgressEventDlg(m_emailDB_OnProgress);
         }
 
-        void m_autoUpdateDB_OnProgress(object sender, FileTransferEventArgs args)
+        void m_emailDB_OnProgress(object sender, FileTransferEventArgs args)
         {
             base.OnWorkerProgress(args.BytesTransferred, args.BytesTotal, args.Message);
         }

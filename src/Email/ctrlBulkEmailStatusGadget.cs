@@ -17,7 +17,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Email;
     GadgetDescription = "Module.Dashboard.Email.BulkStatus.Info.Text")]
 public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
 {
-    private bool m_FiltersPoulated;
+    private bool m_FiltersPopulated;
 
     public ctrlBulkEmailStatusGadget()
     {
@@ -57,8 +57,8 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
     {
         // Guards against re-entry: setting SelectedIndex below can trigger another populate before
         // this one finishes.
-        if (m_FiltersPoulated) return;
-        m_FiltersPoulated = true;
+        if (m_FiltersPopulated) return;
+        m_FiltersPopulated = true;
 
         base.OnPopulate();
 
@@ -80,7 +80,7 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
         catch
         {
             // A failed server call resets the flag too, so a later populate can rebuild the list.
-            m_FiltersPoulated = false;
+            m_FiltersPopulated = false;
             throw;
         }
 
@@ -95,7 +95,7 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
                     Filter.SelectedIndex = i;
                     // The flag is reset on both exits, so a later populate can rebuild the list
                     // again.
-                    m_FiltersPoulated = false;
+                    m_FiltersPopulated = false;
                     return;
                 }
 
@@ -104,7 +104,7 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
             Filter.SelectedIndex = 0;
         }
 
-        m_FiltersPoulated = false;
+        m_FiltersPopulated = false;
     }
 
     protected override void Dispose(bool disposing)

@@ -44,10 +44,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Event
         /// The format gives the local date, the local time, and the expanded message, for example
         /// "5/3/2012 14:05 - Contact created".
         /// </summary>
-        const string STR1 = "{0} {1} - {2}";
+        const string ITEMTITLE = "{0} {1} - {2}";
         protected override string GetItemTitle(EventLog item)
         {
-            return string.Format(STR1, item.Timestamp.ToLocalTime().ToShortDateString(), item.Timestamp.ToLocalTime().ToShortTimeString(), GetMessage(item));
+            return string.Format(ITEMTITLE, item.Timestamp.ToLocalTime().ToShortDateString(), item.Timestamp.ToLocalTime().ToShortTimeString(), GetMessage(item));
         }
 
         /// <summary>

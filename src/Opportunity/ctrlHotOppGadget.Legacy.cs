@@ -56,13 +56,13 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         /// The format takes the opportunity name and then its local expiry date, for example "Deal
         /// A (Expires on: 5/3/2012)".
         /// </summary>
-        const string LOST = "{0} (Expires on: {1})";
+        const string ITEMTITLE = "{0} (Expires on: {1})";
         protected override string GetItemTitle(PELDEBEX.ServerCluster.Opportunity.Opportunity item)
         {
             // An expiry at or below the SQL minimum date is treated as unset, and then only the
             // name is shown.
             if (item.ExpiryDate.ToLocalTime() > Constants.SqlMinimumDateTime)
-                return string.Format(LOST, item.Name, item.ExpiryDate.ToLocalTime().ToShortDateString());
+                return string.Format(ITEMTITLE, item.Name, item.ExpiryDate.ToLocalTime().ToShortDateString());
             else
                 return item.Name;
         }
@@ -73,9 +73,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         /// </summary>
         protected override void ClickItem(PELDEBEX.ServerCluster.Opportunity.Opportunity item)
         {
-            IModule module1 = ModuleInfoCollection.InstanceOf()["Opportunity.Editor.Modules.OpportunityEditor"].PrimaryModule ?? ModuleInfoCollection.InstanceOf()["Opportunity.Editor.Modules.OpportunityEditor"].CreateModule(true);
+            IModule module = ModuleInfoCollection.InstanceOf()["Opportunity.Editor.Modules.OpportunityEditor"].PrimaryModule ?? ModuleInfoCollection.InstanceOf()["Opportunity.Editor.Modules.OpportunityEditor"].CreateModule(true);
             NewEventArgs<PELDEBEX.ServerCluster.Opportunity.Opportunity> args = new NewEventArgs<PELDEBEX.ServerCluster.Opportunity.Opportunity>(item, Global.Global.LoginUserId, true);
-            module1.PerformAction<PELDEBEX.ServerCluster.Opportunity.Opportunity, StandardKeys>(StandardKeys.Edit, this, args);
+            module.PerformAction<PELDEBEX.ServerCluster.Opportunity.Opportunity, StandardKeys>(StandardKeys.Edit, this, args);
         }
         /// <summary>
         /// The list holds opportunities owned by the logged-in user whose status is neither won nor
@@ -84,18 +84,18 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         protected override IList<PELDEBEX.ServerCluster.Opportunity.Opportunity> GetItemList(string value)
         {
             TimeSpan span = ReminderUtils.StringToTimeSpan(value.ToLower());
-            List<Guid> category = new List<Guid>();
-            category.Add(Global.Global.LoginUserId);
+            List<Guid> owners = new List<Guid>();
+            owners.Add(Global.Global.LoginUserId);
             IEnumerable<Guid> statusIds = new List<Guid>();
             // Only status-type properties count here; other opportunity property types are left
             // out of the filter.
-            var tmp = ServerProvider.Server.OpportunityPropertyDB.LoadAll().Values.Where(x => x.PropertyType == OpportunityPropertyType.Status && x.IsCompletedLost == false && x.IsCompletedWon == false);
+            var openStatuses = ServerProvider.Server.OpportunityPropertyDB.LoadAll().Values.Where(x => x.PropertyType == OpportunityPropertyType.Status && x.IsCompletedLost == false && x.IsCompletedWon == false);
             // Where yields an empty sequence rather than null, so statusIds is always reassigned
             // here.
-            if (tmp != null)
-                statusIds = tmp.Select(x => x.Id);
+            if (openStatuses != null)
+                statusIds = openStatuses.Select(x => x.Id);
             
-            IList<PELDEBEX.ServerCluster.Opportunity.Opportunity> list = ServerProvider.Server.OpportunityDB.ReadAll(null, new List<Guid>(), new List<Guid>(statusIds), category, span);
+            IList<PELDEBEX.ServerCluster.Opportunity.Opportunity> list = ServerProvider.Server.OpportunityDB.ReadAll(null, new List<Guid>(), new List<Guid>(statusIds), owners, span);
             // The result is copied into a new List so callers get a list of their own, apart from
             // the one the server returned.
             List<PELDEBEX.ServerCluster.Opportunity.Opportunity> result = new List<PELDEBEX.ServerCluster.Opportunity.Opportunity>(list);

@@ -131,12 +131,12 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                 List<string> lisOption = new List<string>();
                 foreach (UserItem item in UserItems)
                 {
-                    string strUSerName = item.Name;
-                    m_chbSeries.Properties.Items.Add(item.Id, strUSerName, CheckState.Unchecked);
-                    lisOption.Add(strUSerName);
+                    string strUserName = item.Name;
+                    m_chbSeries.Properties.Items.Add(item.Id, strUserName, CheckState.Unchecked);
+                    lisOption.Add(strUserName);
                     // Dictionary.Add throws on a duplicate key, so each user id must appear only
                     // once in the list.
-                    m_dicUser.Add(item.Id, strUSerName);
+                    m_dicUser.Add(item.Id, strUserName);
                 }
                 m_chbSeries.Properties.SelectAllItemVisible = true;
                 m_chbSeries.Properties.SelectAllItemCaption = LanguageService.GetString("Gadget_SelectAll");
@@ -230,9 +230,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             IDictionary<string, decimal> dicModel = new Dictionary<string, decimal>();
 
             // With no span selected, an empty result is returned and nothing is loaded.
-            ShowXAxis<int, string> xAsis = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
+            ShowXAxis<int, string> xAxis = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
 
-            if (xAsis == null)
+            if (xAxis == null)
             {
                 return dicModel;
             }
@@ -248,7 +248,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 
             // The selected span may expand to several ranges; they are merged into one range for a
             // single server query.
-            IList<DateRange> oDates = m_oDateRangeSvc.GetDataRange(m_XAxisDates[xAsis]);
+            IList<DateRange> oDates = m_oDateRangeSvc.GetDataRange(m_XAxisDates[xAxis]);
 
             DateRange oCombineCycle = m_oDateRangeSvc.Combine(oDates);
 

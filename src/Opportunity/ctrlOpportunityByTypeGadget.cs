@@ -38,9 +38,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             IDictionary<string, decimal> dicModel = new Dictionary<string, decimal>();
 
             // With no span selected, an empty result is returned and nothing is loaded.
-            ShowXAxis<int, string> xAsis = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
+            ShowXAxis<int, string> xAxis = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
 
-            if (xAsis == null)
+            if (xAxis == null)
             {
                 return dicModel;
             }
@@ -57,7 +57,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 
             // The selected span may expand to several ranges; these are merged into a single range
             // for one query.
-            IList<DateRange> oDates = m_oDateRangeSvc.GetDataRange(m_XAxisDates[xAsis]);
+            IList<DateRange> oDates = m_oDateRangeSvc.GetDataRange(m_XAxisDates[xAxis]);
 
             DateRange oCombineCycle = m_oDateRangeSvc.Combine(oDates);
 

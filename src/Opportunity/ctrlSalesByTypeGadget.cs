@@ -123,10 +123,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                 var userList = new List<string>();
                 foreach (var user in users)
                 {
-                    string key = user.Name;
-                    m_chbSeries.Properties.Items.Add(user.Id, key, CheckState.Unchecked, true);
-                    userList.Add(key);
-                    m_users.Add(user.Id, key);
+                    string name = user.Name;
+                    m_chbSeries.Properties.Items.Add(user.Id, name, CheckState.Unchecked, true);
+                    userList.Add(name);
+                    m_users.Add(user.Id, name);
                 }
                 m_chbSeries.Properties.SelectAllItemVisible = true;
                 m_chbSeries.Properties.SelectAllItemCaption = LanguageService.GetString(LanguageID.MODULE_LABEL_DASHBOARD_SELECTALL);
@@ -180,8 +180,8 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
         protected override IDictionary<string, decimal> GetData()
         {
             IDictionary<string, decimal> opportunityAmounts = new Dictionary<string, decimal>();
-            ShowXAxis<int, string> selectedSeries = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
-            if (selectedSeries == null)
+            ShowXAxis<int, string> selectedSpan = m_cboXAxis.SelectedItem as ShowXAxis<int, string>;
+            if (selectedSpan == null)
             {
                 return opportunityAmounts;
             }
@@ -196,7 +196,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             }
             // GetDataRange can yield several spans, and Combine merges them into the single range
             // the server query expects.
-            var dates = m_dateRangeCreateService.GetDataRange(m_XAxisDates[selectedSeries]);
+            var dates = m_dateRangeCreateService.GetDataRange(m_XAxisDates[selectedSpan]);
             var dateRange = m_dateRangeCreateService.Combine(dates);
             if (dateRange == null)
             {

@@ -204,13 +204,13 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 			// Set X-Axis 
 			var itemCount = m_xAxisMapping.Keys.Count;
 
-			var shownings = m_xAxisMapping.Keys.ToList();
+			var spans = m_xAxisMapping.Keys.ToList();
 
 			for (int i = 0; i < itemCount; ++i)
 			{
-				var showning = shownings[i];
+				var span = spans[i];
 
-				m_cboXAxis.Properties.Items.Add(showning);
+				m_cboXAxis.Properties.Items.Add(span);
 			}
 
 			// Selecting index 0 means GetData normally has a span even before settings are

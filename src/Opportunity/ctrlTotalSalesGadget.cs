@@ -217,13 +217,13 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 			// Set X-Axis 
 			var itemCount = m_xAxisMapping.Keys.Count;
 
-			var shownings = m_xAxisMapping.Keys.ToList();
+			var spans = m_xAxisMapping.Keys.ToList();
 
 			for (int i = 0; i < itemCount; ++i)
 			{
-				var showning = shownings[i];
+				var span = spans[i];
 
-				m_cboXAxis.Properties.Items.Add(showning);
+				m_cboXAxis.Properties.Items.Add(span);
 			}
 
 			// Index 0 guarantees a span is selected before Load runs, so GetData's null check only
