@@ -296,11 +296,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             }
             try
             {
-                // Get the dictionary back from the Xml string
-                var dic = XmlDataClass.FromXml<ConfigObj>(config);
                 // A config that fails to parse leaves the previous m_config in place; an empty
                 // string is ignored the same way.
-                m_config = dic;
+                m_config = XmlDataClass.FromXml<ConfigObj>(config);
             }
             catch (Exception e)
             {

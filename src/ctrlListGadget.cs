@@ -222,11 +222,11 @@ namespace PELDEBEX.Client.Dashboard.Gadget
         protected virtual void InitSelector()
         {
             m_cboShow.Properties.Items.AddRange(new object[] {
-                new ShowRecent<int>(10,$"Последние {10}" + $" {ItemPluralName}"),
-                new ShowRecent<int>(15, $"Последние {15}" + $" {ItemPluralName}") ,
-                new ShowRecent<int>(20, $"Последние {20}" + $" {ItemPluralName}") ,
-                new ShowRecent<int>(30, $"Последние {30}" + $" {ItemPluralName}"),
-                new ShowRecent<int>(50, $"Последние {50}" + $" {ItemPluralName}")
+                new ShowRecent<int>(10,$"Последние 10 {ItemPluralName}"),
+                new ShowRecent<int>(15, $"Последние 15 {ItemPluralName}") ,
+                new ShowRecent<int>(20, $"Последние 20 {ItemPluralName}") ,
+                new ShowRecent<int>(30, $"Последние 30 {ItemPluralName}"),
+                new ShowRecent<int>(50, $"Последние 50 {ItemPluralName}")
             });
 
             // The first option, 10 records, is the default before any saved configuration applies.

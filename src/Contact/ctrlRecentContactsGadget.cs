@@ -33,7 +33,7 @@ public partial class ctrlRecentContactsGadget : ctrlListGadget<ContactItem, int>
     {
         // First and last name are joined with a space. If one is empty, a leading or trailing
         // space remains.
-        return string.Format("{0}", item.FirstName + " " + item.LastName);
+        return item.FirstName + " " + item.LastName;
     }
 
     protected override void ClickItem(ContactItem item)

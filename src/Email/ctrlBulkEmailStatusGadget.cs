@@ -31,7 +31,7 @@ public partial class ctrlBulkEmailStatusGadget : ctrlPieChartGadget
 
     protected override IDictionary<string, double> GetData()
     {
-        IDictionary<string, double> statusDict = new Dictionary<string, double>();
+        IDictionary<string, double> statusDict;
 
         // Index 0 is always the "all bulk e-mails" entry added in OnPopulate, so it asks for the
         // summary across every mailing.

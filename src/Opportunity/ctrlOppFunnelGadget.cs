@@ -85,7 +85,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                         {
                             for (int i = 0; i < m_chbSeries.Properties.Items.Count; i++)
                             {
-                                if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim().ToString()))
+                                if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim()))
                                 {
                                     m_chbSeries.Properties.Items[i].CheckState = CheckState.Checked;
                                 }
@@ -128,12 +128,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                 IEnumerable<UserItem> UserItems = UserDB
                                                     .ReadAll()
                                                     .Where(e => e.IsEnabled);
-                List<string> lisOption = new List<string>();
                 foreach (UserItem item in UserItems)
                 {
                     string strUserName = item.Name;
                     m_chbSeries.Properties.Items.Add(item.Id, strUserName, CheckState.Unchecked);
-                    lisOption.Add(strUserName);
                     // Dictionary.Add throws on a duplicate key, so each user id must appear only
                     // once in the list.
                     m_dicUser.Add(item.Id, strUserName);

@@ -80,7 +80,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                     {
                         for (int index = 0; index < m_chbSeries.Properties.Items.Count; index++)
                         {
-                            if (m_chbSeries.Properties.Items[index].Value.ToString().Equals(item.Trim().ToString()))
+                            if (m_chbSeries.Properties.Items[index].Value.ToString().Equals(item.Trim()))
                             {
                                 m_chbSeries.Properties.Items[index].CheckState = CheckState.Checked;
                             }
@@ -120,12 +120,10 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                 // Only enabled users are offered. They start unchecked, and the Load handler
                 // checks them from saved settings or checks all of them.
                 var users = from u in UserDB.ReadAll() where u.IsEnabled == true select u;
-                var userList = new List<string>();
                 foreach (var user in users)
                 {
                     string name = user.Name;
                     m_chbSeries.Properties.Items.Add(user.Id, name, CheckState.Unchecked, true);
-                    userList.Add(name);
                     m_users.Add(user.Id, name);
                 }
                 m_chbSeries.Properties.SelectAllItemVisible = true;
@@ -191,7 +189,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             {
                 if (m_chbSeries.Properties.Items[index].CheckState == CheckState.Checked)
                 {
-                    uid.Add((Guid)((System.Guid)m_chbSeries.Properties.Items[index].Value));
+                    uid.Add((Guid)m_chbSeries.Properties.Items[index].Value);
                 }
             }
             // GetDataRange can yield several spans, and Combine merges them into the single range

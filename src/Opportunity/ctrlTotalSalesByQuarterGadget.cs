@@ -14,7 +14,6 @@ using PELDEBEX.Client.Framework.Attributes;
 using PELDEBEX.Client.Framework.Business;
 using PELDEBEX.Client.Global;
 using PELDEBEX.Client.Language;
-using ListBoxItem = DevExpress.XtraEditors.Controls.ListBoxItem;
 
 #endregion
 
@@ -83,7 +82,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 								// Ids are compared as strings after trimming, so a saved list like
 								// "id1, id2" still matches. Saved ids of users no longer enabled
 								// are ignored.
-								if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim().ToString()))
+								if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim()))
 								{
 									m_chbSeries.Properties.Items[i].CheckState = CheckState.Checked;
 								}
@@ -233,7 +232,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 			{
 				if (m_chbSeries.Properties.Items[i].CheckState == CheckState.Checked)
 				{
-					ret.Add((Guid) ((ListBoxItem) m_chbSeries.Properties.Items[i]).Value);
+					ret.Add((Guid)m_chbSeries.Properties.Items[i].Value);
 				}
 			}
 

@@ -77,7 +77,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
                         for (int i = 0; i < m_chbSeries.Properties.Items.Count; i++)
                         {
                             CheckedListBoxItem item = m_chbSeries.Properties.Items[i];
-                            if (item.Value.ToString().Equals(userid.Trim().ToString()))
+                            if (item.Value.ToString().Equals(userid.Trim()))
                                 m_chbSeries.Properties.Items[i].CheckState = System.Windows.Forms.CheckState.Checked;
                         }
                     }
@@ -86,7 +86,6 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             else
                 for (int i = 0; i < m_chbSeries.Properties.Items.Count; i++)
                 {
-                    CheckedListBoxItem item = m_chbSeries.Properties.Items[i];
                     m_chbSeries.Properties.Items[i].CheckState = System.Windows.Forms.CheckState.Checked;
                 }
 
@@ -103,14 +102,12 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
             if (Global.Global.IsAdministrator)
             {
                 IList<UserItem> users = Access.Cache.Shared.UserDB.ReadAll();
-                List<String> usernames = new List<String>();
                 foreach (UserItem user in users)
                 {
                     String nameString = user.Name;
                     // Administrators start with every user unchecked; the Load handler then checks
                     // the saved or all users.
                     this.m_chbSeries.Properties.Items.Add(user.Id, nameString, CheckState.Unchecked, true);
-                    usernames.Add(nameString);
                     m_users.Add(user.Id, nameString);
                 }
                 this.m_chbSeries.Properties.SelectAllItemVisible = true;

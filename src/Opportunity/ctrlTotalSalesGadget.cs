@@ -14,7 +14,6 @@ using PELDEBEX.Client.Framework.Attributes;
 using PELDEBEX.Client.Framework.Business;
 using PELDEBEX.Client.Global;
 using PELDEBEX.Client.Language;
-using ListBoxItem = DevExpress.XtraEditors.Controls.ListBoxItem;
 
 #endregion
 
@@ -85,7 +84,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 								// Ids are compared as trimmed strings, so spaces after the commas
 								// in the saved list still match. Ids that are not in the current
 								// enabled-user list are skipped.
-								if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim().ToString()))
+								if (m_chbSeries.Properties.Items[i].Value.ToString().Equals(itemValue.Trim()))
 								{
 									m_chbSeries.Properties.Items[i].CheckState = CheckState.Checked;
 								}
@@ -247,7 +246,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Opportunity
 			{
 				if (m_chbSeries.Properties.Items[i].CheckState == CheckState.Checked)
 				{
-					ret.Add((Guid) ((ListBoxItem) m_chbSeries.Properties.Items[i]).Value);
+					ret.Add((Guid)m_chbSeries.Properties.Items[i].Value);
 				}
 			}
 

@@ -73,10 +73,9 @@ namespace PELDEBEX.Client.Dashboard.Gadget.Project
             {
                 project = ModuleInfoCollection.InstanceOf()[IDGenerator.ProjectModuleMetadataID].CreateModule(true);
             }
-            var itemID = item.Id;
             // The form is loaded through an Entity key typed as Project and wrapped in
             // LoadFormArgs, not through IdEventArgs. The sender is null.
-            PELDEBEX.ServerCluster.Object.Entity key = new PELDEBEX.ServerCluster.Object.Entity(EntityType.Project, itemID);
+            PELDEBEX.ServerCluster.Object.Entity key = new PELDEBEX.ServerCluster.Object.Entity(EntityType.Project, item.Id);
             LoadFormArgs args = new LoadFormArgs(key);
             project.PerformAction(PELDEBEX.Client.Consts.EntityDetail.FormCommandNames.LoadForm, null, args);
             // Loading alone does not bring the form forward, so the module is shown with the main

@@ -28,7 +28,7 @@ public class ctrlRecentTasksGadget : ctrlListGadget<ServerCluster.Module.TaskLis
 		// EndDate values at or below the SQL minimum date are treated as unset, so only the
 		// subject is shown.
 		return item.EndDate > SqlDateTime.MinValue.Value
-			? item.Subject + " " + LanguageService.GetString("Global.Label.Due") + " " + item.EndDate.ToLocalTime().ToShortDateString() + " " + item.EndDate.ToLocalTime().ToShortTimeString() + ""
+			? item.Subject + " " + LanguageService.GetString("Global.Label.Due") + " " + item.EndDate.ToLocalTime().ToShortDateString() + " " + item.EndDate.ToLocalTime().ToShortTimeString()
 			: item.Subject;
 	}
 

@@ -46,7 +46,7 @@ public class ctrlTaskStatusGadget : ctrlPieChartGadgetConfig
 		try
 		{
 			// Only enabled users are listed, sorted by name.
-			var users = ((IEnumerable<UserItem>)UserDB.ReadAll()).Where(e => e.IsEnabled).OrderBy(userItem => userItem.Name);
+			var users = UserDB.ReadAll().Where(e => e.IsEnabled).OrderBy(userItem => userItem.Name);
 
 			foreach (var entityItem in users)
 			{
