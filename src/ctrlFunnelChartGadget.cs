@@ -226,7 +226,7 @@ namespace PELDEBEX.Client.Dashboard.Gadget
             {
                 // Any failure in GetData is logged and turned into an empty dictionary, so callers
                 // always get a non-null result and the chart is redrawn empty.
-                _logger.LogError(ex, "ctrlPieChartGadget:Populate");
+                _logger.LogError(ex, "ctrlFunnelChartGadget:Populate");
             }
             return new Dictionary<string, decimal>();
         }
